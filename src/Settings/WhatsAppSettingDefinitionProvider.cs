@@ -4,11 +4,20 @@ namespace EvviRel.WhatsApp.Settings
 {
     public class WhatsAppSettingDefinitionProvider : SettingDefinitionProvider
     {
-        /// <summary>
-        /// This provider registers no setting definitions.
-        /// </summary>
         public override void Define(ISettingDefinitionContext context)
         {
+            context.Add(
+                new SettingDefinition(WhatsAppSettings.LocalPhoneNumberRegex),
+                new SettingDefinition(WhatsAppSettings.CountryCodeRegex),
+                new SettingDefinition(WhatsAppSettings.DefaultLocalNumbersCountryCode),
+                new SettingDefinition(WhatsAppSettings.WaApiBaseUrl),
+                new SettingDefinition(WhatsAppSettings.WaApiInstanceName),
+                new SettingDefinition(WhatsAppSettings.WaApiInstanceId),
+                new SettingDefinition(WhatsAppSettings.WaApiKey),
+                new SettingDefinition(WhatsAppSettings.ApiKey),
+                new SettingDefinition(WhatsAppSettings.ApiSecret),
+                new SettingDefinition(WhatsAppSettings.WelcomeMessageTemplate)
+            );
         }
     }
 }
