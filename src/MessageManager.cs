@@ -8,6 +8,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using EvviRel.WhatsApp.Args;
+using EvviRel.WhatsApp.Settings;
 using Volo.Abp.Data;
 using Volo.Abp.Guids;
 using Volo.Abp.Settings;
@@ -34,8 +35,8 @@ public class MessageManager : DomainService
 
         // Both settings are needed. If either is missing, the raw input is stored unchanged as the
         // number.
-        var countryCodeRegex = await SettingProvider.GetOrNullAsync("WhatsApp.CountryCode");
-        var phoneNumberRegex = await SettingProvider.GetOrNullAsync("WhatsApp.LocalPhoneNumberRegex");
+        var countryCodeRegex = await SettingProvider.GetOrNullAsync(WhatsAppSettings.CountryCodeRegex);
+        var phoneNumberRegex = await SettingProvider.GetOrNullAsync(WhatsAppSettings.LocalPhoneNumberRegex);
 
         if (countryCodeRegex is null || phoneNumberRegex is null)
             return Message.Create(GuidGenerator.Create(), message, phoneNumber);
@@ -51,7 +52,7 @@ public class MessageManager : DomainService
         return isLocalPhoneNumber && IsValidLocalPhoneNumber(RemoveCountryCode(phoneNumber, countryCodeRegex), phoneNumberRegex)
             ? Message.Create(GuidGenerator.Create(), message,
                 PhoneNumber.Create(RemoveCountryCode(phoneNumber, countryCodeRegex),
-                    await SettingProvider.GetOrNullAsync("WhatsApp.DefaultLocalNumbersCountryCode")!, true))
+                    await SettingProvider.GetOrNullAsync(WhatsAppSettings.DefaultLocalNumbersCountryCode)!, true))
             : Message.Create(GuidGenerator.Create(), message, PhoneNumber.Create(phoneNumber));
     }
 

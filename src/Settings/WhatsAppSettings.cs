@@ -5,8 +5,7 @@ public static class WhatsAppSettings
     public const string GroupName = "WhatsApp";
     public const string LocalPhoneNumberRegex = "WhatsApp.LocalPhoneNumberRegex";
     /// <summary>
-    /// The key string reads "CountryCode" but holds a regex pattern. MessageManager uses these same
-    /// literals directly, so changing a value here must be mirrored there.
+    /// The key string reads "CountryCode" but holds a regex pattern.
     /// </summary>
     public const string CountryCodeRegex = "WhatsApp.CountryCode";
     public const string DefaultLocalNumbersCountryCode = "WhatsApp.DefaultLocalNumbersCountryCode";
