@@ -33,7 +33,7 @@ public class Message : FullAuditedAggregateRoot<Guid>, IMultiTenant
     {
         // Status only moves forward in the enum's numeric order. A lower target is ignored and
         // raises no event. An equal target is applied again and raises another event.
-        if ((int)MessageStatus > (int)messageStatus) return this;
+        if (MessageStatus > messageStatus) return this;
         // ProcessedAt is stamped in UTC only for SENT or FAILED. Repeating either status refreshes
         // the stamp.
         if (messageStatus is MessageStatusEnum.SENT or MessageStatusEnum.FAILED)
