@@ -126,7 +126,7 @@ public class MessageManager : DomainService
         => Regex.Replace(phoneNumber, regEx, string.Empty);
 
     private bool StartsWithCountryCode(string phoneNumber, string regEx)
-        => Regex.IsMatch(phoneNumber, regEx ?? "");
+        => Regex.IsMatch(phoneNumber, regEx);
 
     /// <summary>
     /// Wrapping the pattern in parentheses makes group 1 hold the whole match. When there is no
@@ -134,8 +134,8 @@ public class MessageManager : DomainService
     /// </summary>
     private string ExtractCountryCode(string phoneNumber, string regEx)
     {
-        var match = Regex.Match(phoneNumber, regEx.EnsureStartsWith('(').EnsureEndsWith(')') ?? "");
+        var match = Regex.Match(phoneNumber, regEx.EnsureStartsWith('(').EnsureEndsWith(')'));
 
-        return match.Groups.Count > 1 ? Regex.Match(phoneNumber, regEx.EnsureStartsWith('(').EnsureEndsWith(')') ?? "").Groups[1].Value : string.Empty;
+        return match.Groups.Count > 1 ? match.Groups[1].Value : string.Empty;
     }
 }
